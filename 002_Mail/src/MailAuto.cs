@@ -9,7 +9,6 @@ using Newtonsoft.Json.Linq;
 using System.Runtime.InteropServices;
 using MailKit;
 using MimeKit.Tnef;
-using OpenPop.Common.Logging;
 using MailKit.Security;
 
 
@@ -105,8 +104,8 @@ namespace Mail
                 throw new ArgumentException("error:parameter empty.");
 
             MimeKit.MimeMessage message = new MimeKit.MimeMessage();
-            message.From.Add(new MimeKit.MailboxAddress(strUid));
-            message.To.Add(new MimeKit.MailboxAddress(strTo));
+            message.From.Add(new MimeKit.MailboxAddress("", strUid));
+            message.To.Add(new MimeKit.MailboxAddress("", strTo));
             message.Subject = strTitle;
 
             MimeKit.BodyBuilder bodyBuilder = new MimeKit.BodyBuilder();
