@@ -78,22 +78,25 @@ namespace UIRobotCore
 
     public class UIRobot
     {
-        public IUIRobotElement FindElement(string selector, int timeout)
+        // Reads the desktop again until done, or until the time is out (false then).
+        private static bool Until(int timeout, Func<JObject, bool> done)
         {
             Stopwatch watch = Stopwatch.StartNew();
-            while (true)
+            while (!done(Desktop.Load()))
             {
-                JObject element = Desktop.Find(Desktop.Load(), selector).FirstOrDefault();
-                if (element != null)
-                {
-                    return new UIRobotElement(element.Path);
-                }
                 if (watch.ElapsedMilliseconds >= timeout)
                 {
-                    return null;
+                    return false;
                 }
                 Thread.Sleep(100);
             }
+            return true;
+        }
+
+        public IUIRobotElement FindElement(string selector, int timeout)
+        {
+            JObject element = null;
+            return Until(timeout, root => (element = Desktop.Find(root, selector).FirstOrDefault()) != null) ? new UIRobotElement(element.Path) : null;
         }
 
         public bool UiElementExists(string selector, string option)
@@ -113,6 +116,28 @@ namespace UIRobotCore
                 JArray fields = JArray.Parse(metadata);
                 return new JArray(Desktop.Children(element).Select(row => new JArray(fields.Select(field => row[(string)field] ?? JValue.CreateNull())))).ToString(Formatting.None);
             });
+        }
+
+        // The selector of the first match, "{}" where there is none.
+        public object UiElementFind(string selector, string option)
+        {
+            return OptionalArgs.Delayed(option, () => Desktop.Find(Desktop.Load(), selector).Select(Desktop.Selector).FirstOrDefault()?.ToString(Formatting.None) ?? "{}");
+        }
+
+        public object UiElementFindAll(string selector, string option)
+        {
+            return OptionalArgs.Delayed(option, () => new JArray(Desktop.Find(Desktop.Load(), selector).Select(Desktop.Selector)).ToString(Formatting.None));
+        }
+
+        // Returns once the element is there ("show") or gone ("hide").
+        public void UiElementWait(string selector, string sMode, int timeout, string option)
+        {
+            if (sMode != "show" && sMode != "hide")
+            {
+                throw new ArgumentException("Unknown mode: " + sMode);
+            }
+            OptionalArgs.Delayed(option, () => Until(timeout, root => Desktop.Find(root, selector).Any() == (sMode == "show"))
+                ? true : throw new TimeoutException("Wait timed out."));
         }
     }
 }

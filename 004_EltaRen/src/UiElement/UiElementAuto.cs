@@ -17,12 +17,14 @@ public class UiElementAuto : UiElementAuto_Interface
 
     public object Find(string strElementSelector, string option = null)
     {
-       return "{}";
+        UIRobot r = new UIRobot();
+        return r.UiElementFind(strElementSelector, option);
     }
 
     public object FindAll(string strElementSelector, string option = null)
     {
-       return "[]";
+        UIRobot r = new UIRobot();
+        return r.UiElementFindAll(strElementSelector, option);
     }
 
     public bool Exists(string strElementSelector, string option = null)
@@ -792,6 +794,18 @@ public class UiElementAuto : UiElementAuto_Interface
 				throw new ArgumentException("Exception in UiElement.Wait," + StringResWapper.TryGetString("UiElement/StringParamsErr", "params error."));
 			}
 		}
+        UIRobot r = new UIRobot();
+        try
+        {
+            r.UiElementWait(strElementSelector, sMode, timeOut, option);
+        }
+        catch (Exception e)
+        {
+            if (!oArgs.bContinueOnError)
+            {
+                throw new Exception("Exception in UiElement.Wait," + StringResWapper.TryGetString("UiElement/StringWaitExp", e.Message));
+            }
+        }
     }
 }
 }
