@@ -137,7 +137,7 @@ namespace Plugins.Tests
         }
 
         [Fact]
-        public void CallsCheckTheSelectorTheDelayAndTheElement()
+        public async Task CallsCheckTheSelectorTheDelayAndTheElement()
         {
             Assert.Equal("Exception in UiElement.GetValue,Selector empty.", Ui("GetValue", ""));
             Assert.Equal("Exception in UiElement.SetValue,Selector empty.", Ui("SetValue", "{}", "v"));
@@ -146,7 +146,7 @@ namespace Plugins.Tests
             Assert.Equal("false", Ui("Exists", "{'name':'edit'}", "{'iDelayAfter':-1,'bContinueOnError':true}"));
             Task<string> missing = Task.Run(() => Ui("GetValue", "{'name':'none'}"));
             Assert.Equal("", Ui("GetValue", "{'name':'none'}", "{'bContinueOnError':true}"));
-            Assert.Equal("Exception in UiElement.GetValue,Element not found.", missing.Result);
+            Assert.Equal("Exception in UiElement.GetValue,Element not found.", await missing);
         }
     }
 }
