@@ -180,6 +180,7 @@ namespace DialogPlugin
             {
                 result = inputBoxDialog.txtData.Text;
             }
+            inputBoxDialog.Dispose();
             return result;
         }
     }

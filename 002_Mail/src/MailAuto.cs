@@ -85,8 +85,17 @@ namespace Mail
             Pop3Client objPop3Client = new Pop3Client();
             m_listPop3Client.Add(objPop3Client);
 
-            objPop3Client.Connect(strServer, iPort, useSsl); // 使用 useSsl 参数
-            objPop3Client.Authenticate(strUid, strPwd);
+            try
+            {
+                objPop3Client.Connect(strServer, iPort, useSsl); // 使用 useSsl 参数
+                objPop3Client.Authenticate(strUid, strPwd);
+            }
+            catch
+            {
+                m_listPop3Client.Remove(objPop3Client);
+                objPop3Client.Dispose();
+                throw;
+            }
 
             return objPop3Client.GetHashCode();
         }

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Net.NetworkInformation;
 using MimeKit;
 using MimeKit.Utils;
 using Newtonsoft.Json.Linq;
@@ -25,6 +26,11 @@ namespace Plugins.Tests
         private static int Connect()
         {
             return int.Parse(Call("Mail.MailAuto", "Connect", "127.0.0.1", "bob@localhost", "bob-pw", "pop3", Pop3));
+        }
+
+        private static int OpenPop3Connections()
+        {
+            return IPGlobalProperties.GetIPGlobalProperties().GetActiveTcpConnections().Count(c => c.RemoteEndPoint.Port == Pop3 && c.State == TcpState.Established);
         }
 
         private string Attachment(string name, string text)
@@ -127,6 +133,9 @@ namespace Plugins.Tests
             Assert.Equal("error:iMessageNumber can't be less than 1.", Call("Mail.MailAuto", "SaveAttachment", mail, folder, 0));
             Assert.Equal("error:AttPath empty.", Call("Mail.MailAuto", "SaveAttachment", mail, ""));
             Assert.Equal("error:MessageCount of the cross.", Call("Mail.MailAuto", "SaveAttachment", mail, folder, int.MaxValue));
+            int open = OpenPop3Connections();
+            Assert.Equal("Authentication failed.", Call("Mail.MailAuto", "Connect", "127.0.0.1", "bob@localhost", "wrong", "pop3", Pop3));
+            Assert.Equal(open, OpenPop3Connections());
         }
     }
 }

@@ -12,7 +12,7 @@ namespace EltaRen
 
         public static string GetString(String strPath)
         {
-            IntPtr strPtr = GetString(Encoding.ASCII.GetBytes(strPath));
+            IntPtr strPtr = GetString(Encoding.ASCII.GetBytes(strPath + "\0"));
             int iLen = 0;
             while (System.Runtime.InteropServices.Marshal.ReadByte(strPtr + iLen) != 0)
             {

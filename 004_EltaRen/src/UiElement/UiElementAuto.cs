@@ -75,7 +75,7 @@ public class UiElementAuto : UiElementAuto_Interface
 		{
 			if (oArgs.bContinueOnError)
 			{
-				return false;
+				return "[]";
 			}
 			else
 			{
@@ -89,7 +89,7 @@ public class UiElementAuto : UiElementAuto_Interface
             {
                 if (oArgs.bContinueOnError)
                 {
-                    return "{}";
+                    return "[]";
                 }
                 else
                 {
