@@ -65,7 +65,7 @@ namespace Mail
             Pop3Client objCurPop3Client = null;
             foreach (Pop3Client item in m_listPop3Client)
             {
-                if (objPop3Client == item.GetHashCode())
+                if (objPop3Client == m_listPop3Client.IndexOf(item) + 1)
                 {
                     objCurPop3Client = item;
                     break;
@@ -97,7 +97,7 @@ namespace Mail
                 throw;
             }
 
-            return objPop3Client.GetHashCode();
+            return m_listPop3Client.Count;
         }
 
         #endregion

@@ -136,6 +136,9 @@ namespace Plugins.Tests
             int open = OpenPop3Connections();
             Assert.Equal("Authentication failed.", Call("Mail.MailAuto", "Connect", "127.0.0.1", "bob@localhost", "wrong", "pop3", Pop3));
             Assert.Equal(open, OpenPop3Connections());
+            // Under Mono a new client may take the address, and so the hash code, of one that a collection moved.
+            int[] handles = Enumerable.Range(0, 3).Select(i => { GC.Collect(); GC.WaitForPendingFinalizers(); GC.Collect(); return Connect(); }).ToArray();
+            Assert.Equal(4, handles.Concat(new[] { mail }).Distinct().Count());
         }
     }
 }
