@@ -12,12 +12,12 @@ namespace JalmeLio
     {
         public static readonly NamedSharePort Instance = new NamedSharePort();
 
-        private const int MASK = unchecked((int)0x5A5A0000);
+        private const int MASK = 0x5A5A0000;
 
         private const string SHARE_MM_NAME = "ELTAREN_FIREFOX_PORT";
         private const string SHARE_MM_MTX_NAME = "ELTAREN_FIREFOX_PORT_MUTEX";
         private const int CAPACITY = 32;
-        private const int DEAFULT = 9634;
+        private const int DEFAULT = 9634;
 
         private MemoryMappedFile _mmf;
         private Mutex _mutex;
@@ -33,7 +33,7 @@ namespace JalmeLio
                 _mutex = new Mutex(true, SHARE_MM_MTX_NAME, out bool createNew);
                 _mutex.ReleaseMutex();
             }
-            _port = DEAFULT;
+            _port = DEFAULT;
         }
 
         public int Port {
