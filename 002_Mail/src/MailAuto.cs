@@ -57,7 +57,7 @@ namespace Mail
 
         private List<Pop3Client> m_listPop3Client = new List<Pop3Client>();
 
-        private Pop3Client GetCurPop3Client(int objPop3Client)
+        private Pop3Client GetCurPop3Client(int iObjMail)
         {
             if (m_listPop3Client != null && m_listPop3Client.Count == 0)
                 return null;
@@ -65,7 +65,7 @@ namespace Mail
             Pop3Client objCurPop3Client = null;
             foreach (Pop3Client item in m_listPop3Client)
             {
-                if (objPop3Client == m_listPop3Client.IndexOf(item) + 1)
+                if (iObjMail == m_listPop3Client.IndexOf(item) + 1)
                 {
                     objCurPop3Client = item;
                     break;
